@@ -1,0 +1,9 @@
+namespace Kindler.Data
+{
+    public enum ImportingDataTypeEnum : byte
+    {
+        Unrecognized,
+        MyClippings,
+        Exports
+    }
+}

@@ -1,0 +1,7 @@
+namespace Kindler.Data
+{
+    public interface iImportingDataRecognizer
+    {
+        ImportingDataTypeEnum Recognize( string dataText );
+    }
+}

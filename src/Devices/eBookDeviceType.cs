@@ -1,0 +1,7 @@
+namespace Kindler.Devices
+{
+    public enum eBookDeviceType : byte
+    {
+        Kindle
+    }
+}

@@ -1,0 +1,9 @@
+namespace Kindler.UI
+{
+    public enum SearchOptionsEnum : byte
+    {
+        whatever,
+        collections,
+        quotes
+    }
+}

@@ -1,0 +1,10 @@
+using System.Collections.Concurrent;
+
+namespace Kindler.Web.VK
+{
+    public enum VkAuthAccessOptions : byte
+    {
+        wall,
+        messages
+    }
+}

@@ -1,0 +1,7 @@
+namespace Kindler
+{
+    public interface iProgressReporter<T>
+    {
+        T Progress { get; set; }
+    }
+}
