@@ -24,6 +24,13 @@ namespace Kindler
         private readonly string _Title;
         private string _Content;
 
+        public Quote(string fingerprint, string title, string content)
+        {
+            _Fingerprint = fingerprint;
+            _Title = title;
+            _Content = content;
+        }
+
         public string Fingerprint => _Fingerprint;
         public string Title => _Title;
         public string Content

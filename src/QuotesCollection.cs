@@ -16,6 +16,12 @@ namespace Kindler
         /// </summary>
         private readonly ObservableCollection<string> _References;// Contains only references (MD5) to specific quote
 
+        public QuotesCollection(string title, ObservableCollection<string> references)
+        {
+            _Title = title;
+            _References = references;
+        }
+
         public string Title => _Title;
         public ObservableCollection<string> References => _References;
 

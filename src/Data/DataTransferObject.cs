@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Diagnostics.Contracts;
 using System.Threading.Tasks;
-using Kindler.MiscExtensions;
 
 
 

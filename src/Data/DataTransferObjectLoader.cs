@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics.Contracts;
 using System.Threading.Tasks;
 using System.IO;
-using Kindler.MiscExtensions;
 
 
 

@@ -19,6 +19,17 @@ namespace Kindler.Devices
 		private readonly eBookDeviceType _DeviceType;
 		private DataTransferObject _clippingsData;
 		
+		#region ctors
+		
+		private eBookDevice(String deviceID, eBookDeviceType deviceType, DataTransferObject clippingsData)
+		{
+			this._ID = deviceID;
+			this._DeviceType = deviceType;
+			this._clippingsData = clippingsData;
+		}
+		
+		#endregion
+		
 		[ContractInvariantMethod]
 		protected void _ObjectInvariants()
 		{

@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.IO;
 using System.Diagnostics.Contracts;
-using Kindler.MiscExtensions;
 
 
 

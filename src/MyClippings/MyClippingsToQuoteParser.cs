@@ -26,7 +26,7 @@ namespace Kindler.MyClippings
         public async Task<DataTransferObject> WhenParsed(string dataSource)
         {
             #region Contract
-            Contract.Requires<ArgumentException>(!string.IsNullOrEmpty(dataSource));
+            if (string.IsNullOrEmpty(dataSource)) throw new ArgumentException("The data source is empty.", nameof(dataSource));
             #endregion
 
             return await Task.Run(() =>

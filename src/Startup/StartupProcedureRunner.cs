@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Diagnostics.Contracts;
 
-using Kindler.Helpers;
 
 namespace Kindler.Startup
 {

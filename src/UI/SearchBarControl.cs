@@ -172,11 +172,11 @@ namespace Kindler.UI
             if (searchModeAsEnum == SearchOptionsEnum.collections)
             {
                 // CollectionsPredicate
-                await _searcher.SearchAsync(inputData: new List<object>(_archiveDataReference.CollectionsData), predicate: CollectionsPredicate); return;
+                await _searcher.SearchAsync(targetCollection: new List<object>(_archiveDataReference.CollectionsData), filteringLogic: CollectionsPredicate); return;
             }
             if (searchModeAsEnum == SearchOptionsEnum.quotes)
             {
-                await _searcher.SearchAsync(inputData: new List<object>(_archiveDataReference.QuotesData.Values), predicate: QuotesPredicate);
+                await _searcher.SearchAsync(targetCollection: new List<object>(_archiveDataReference.QuotesData.Values), filteringLogic: QuotesPredicate);
                 return;
             }
         }

@@ -21,7 +21,7 @@ namespace Kindler.UI
             // When startup steps succeed, the main window opens before this one closes, so the
             // application keeps a window open.
             _StartupManager = new StartupProcedureRunner(
-                stepsSuccessfullyDownHandler: (s, args) =>
+                successfulStartHandler: (s, args) =>
                 {
                     new MainWindow().Show();
                     this.Close();

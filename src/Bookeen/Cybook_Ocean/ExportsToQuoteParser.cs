@@ -17,7 +17,7 @@ namespace Kindler.Bookeen.Cybook_Ocean
 
         public async Task<DataTransferObject> WhenParsed( string dataSource )
         {
-            Contract.Requires<ArgumentException>( !string.IsNullOrEmpty( dataSource ) );
+            if ( string.IsNullOrEmpty( dataSource ) ) throw new ArgumentException( "The data source is empty.", nameof( dataSource ) );
 
 
             return await Task.Run( () =>
@@ -38,7 +38,7 @@ namespace Kindler.Bookeen.Cybook_Ocean
 
                                 var quotes = SplitPackageIntoQuotes( quotesData );
                                     
-                                collections.Add( title, new QuotesCollection( title, new ObservableCollection<string>( new List<string>( quotes ) ) ) );
+                                collections.Add( title, new QuotesCollection( title, new ObservableCollection<string>() ) );
                                                
                                 foreach ( var quote in quotes )
                                 {
