@@ -19,6 +19,11 @@ namespace Kindler.UI
 	/// </summary>
 	public partial class OtherDataTemplates : ResourceDictionary
     {
+		public OtherDataTemplates()
+		{
+			this.InitializeComponent();
+		}
+
         private async void ImportFromThisKindleButton_Click(object sender, RoutedEventArgs e)
         {
 			// The list is taken before the import so the imported device can be removed from it

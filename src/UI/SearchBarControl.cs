@@ -33,6 +33,19 @@ namespace Kindler.UI
         private readonly DataTransferObject _archiveDataReference;
         private readonly RegexOptions _RegexOptions;
         #region ....ctor
+        public SearchBarControl()
+        {
+            InitializeComponent();
+
+            // The thread-safe searcher changes its result through the dispatcher, so the bound
+            // list can be updated while a search runs on a pool thread.
+            _searcher = new AsyncEventBasedSearcher<object>(threadSafety: true);
+            _archiveDataReference = Archive.Data;
+            _RegexOptions = RegexOptions.IgnoreCase;
+
+            InitializeTimerParameters();
+            ConfigureSearcherHandlers();
+        }
         [ContractInvariantMethod]
         protected virtual void ObjectInvariant()
         {

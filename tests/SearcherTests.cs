@@ -1,0 +1,48 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Kindler;
+using Xunit;
+
+namespace Kindler.Tests
+{
+    public class SearcherTests
+    {
+        static readonly List<object> Quotes = new List<object>
+        {
+            new Quote("1", "Book", "The sea was calm"),
+            new Quote("2", "Book", "A storm came"),
+            new Quote("3", "Book", "Seagulls cried"),
+        };
+
+        static System.Predicate<object> Matching(string query) =>
+            item => Regex.IsMatch(((Quote)item).Content, query, RegexOptions.IgnoreCase);
+
+        [Fact]
+        public async Task SearchFindsMatchesAndEachSearchStartsFromAnEmptyResult()
+        {
+            var searcher = new AsyncEventBasedSearcher<object>();
+
+            await searcher.SearchAsync(Quotes, Matching("sea"));
+            Assert.Equal(new[] { "1", "3" }, searcher.Result.Cast<Quote>().Select(q => q.Fingerprint));
+            Assert.Equal(100, searcher.Progress);
+            Assert.False(searcher.IsInProgress);
+
+            await searcher.SearchAsync(Quotes, Matching("^a storm"));
+            Assert.Equal(new[] { "2" }, searcher.Result.Cast<Quote>().Select(q => q.Fingerprint));
+        }
+
+        [Fact]
+        public async Task CancelWhileIdleRaisesCanceled()
+        {
+            var searcher = new AsyncEventBasedSearcher<object>();
+            var canceled = false;
+            searcher.Canceled += (s, e) => canceled = true;
+
+            await searcher.WhenCurrentSearchingCanceled();
+
+            Assert.True(canceled);
+        }
+    }
+}
