@@ -24,6 +24,17 @@ namespace Kindler.UI
 		private readonly OpenFileDialog _OpenFileDialogObject;
 		#endregion
 
+		#region Constructor
+		public ImportButtonPopupContent()
+		{
+			InitializeComponent();
+
+			_processingAnimation = FindResource("ProcessingAnimation") as Storyboard;
+			_DTOLoader = new DataTransferObjectLoader();
+			_OpenFileDialogObject = new OpenFileDialog { Filter = "Text files (*.txt)|*.txt" };
+		}
+		#endregion
+
 		#region Dependency properties
 		public bool ParentPopupIsOpened
 		{
