@@ -62,9 +62,14 @@ namespace Kindler.Config
         private static void CreateEmptyConfigFile()
         {
             var emptyConfig = @"<?xml version=""1.0"" encoding=""utf-8""?>
-<configuration />";
+<configuration>
+  <webAccounts>
+    <vk />
+  </webAccounts>
+</configuration>";
 
             _config.LoadXml( emptyConfig );
+            InitializeSections( _config );
 
             Save();
         }

@@ -5,6 +5,7 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Diagnostics.Contracts;
 using System.Collections.Generic;
+using System.Configuration;
 
 namespace Kindler.Web.VK
 {
@@ -33,7 +34,7 @@ namespace Kindler.Web.VK
 
             // Login and password travel in the query string of a password-grant request, so both
             // are URL-encoded; the scope and the remaining values are inserted unencoded.
-            string vkGetTokenRequest = string.Format("https://oauth.vk.com/token?grant_type=password&client_id={0}&client_secret={1}&username={2}&password={3}&scope={4}&v={5}",
+            string vkGetTokenRequest = ConfigurationManager.AppSettings["VkTokenAddress"] + string.Format("?grant_type=password&client_id={0}&client_secret={1}&username={2}&password={3}&scope={4}&v={5}",
                 _clientID, _clientSecret, WebUtility.UrlEncode(login), WebUtility.UrlEncode(password), GetScope(accessFlags), _apiVersion);
 
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(vkGetTokenRequest);
@@ -205,7 +206,7 @@ namespace Kindler.Web.VK
             if (!parameters.IsNull())
             {
                 return string.Format("{0}{1}?{2}",
-                    "https://api.vk.com/method/",
+                    ConfigurationManager.AppSettings["VkApiAddress"],
                     methodName,
                     GetParameters(parameters));
             }
