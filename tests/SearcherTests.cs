@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Threading.Tasks;
 using Kindler;
 using Xunit;
@@ -43,6 +44,27 @@ namespace Kindler.Tests
             await searcher.WhenCurrentSearchingCanceled();
 
             Assert.True(canceled);
+        }
+
+        [Fact]
+        public async Task CancelDuringASearchDropsLaterMatchesAndLetsTheNextSearchRun()
+        {
+            var searcher = new AsyncEventBasedSearcher<object>();
+            var entered = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+            var gate = new ManualResetEventSlim();
+
+            var search = searcher.SearchAsync(Quotes, item => { entered.TrySetResult(true); gate.Wait(); return true; });
+            await entered.Task;
+            var cancel = searcher.WhenCurrentSearchingCanceled();
+            gate.Set();
+            await cancel;
+            await search;
+
+            Assert.Empty(searcher.Result);
+            Assert.False(searcher.IsInProgress);
+
+            await searcher.SearchAsync(Quotes, Matching("gull"));
+            Assert.Single(searcher.Result);
         }
     }
 }
