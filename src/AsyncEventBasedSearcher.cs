@@ -209,6 +209,13 @@ namespace Kindler
                             // search.
                             Progress = ((double)counter / targetCollection.Count) * 100;
                         }
+
+                        // A cancel that arrives while the last item is scanned is not seen by the
+                        // loop, so it is answered here.
+                        if (_CancelQuery)
+                        {
+                            OnCanceled();
+                        }
                     }
                     catch (OperationCanceledException) { }
                 }

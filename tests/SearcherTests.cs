@@ -66,5 +66,24 @@ namespace Kindler.Tests
             await searcher.SearchAsync(Quotes, Matching("gull"));
             Assert.Single(searcher.Result);
         }
+
+        [Fact]
+        public async Task CancelWhileTheLastItemIsScannedStillRaisesCanceled()
+        {
+            var searcher = new AsyncEventBasedSearcher<object>();
+            var entered = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+            var gate = new ManualResetEventSlim();
+
+            var search = searcher.SearchAsync(Quotes, item => { if (item == Quotes[2]) { entered.TrySetResult(true); gate.Wait(); } return true; });
+            await entered.Task;
+            var cancel = searcher.WhenCurrentSearchingCanceled();
+            gate.Set();
+
+            Assert.Same(cancel, await Task.WhenAny(cancel, Task.Delay(5000)));
+            await search;
+
+            await searcher.SearchAsync(Quotes, Matching("gull"));
+            Assert.Single(searcher.Result);
+        }
     }
 }
