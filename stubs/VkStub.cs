@@ -99,7 +99,9 @@ namespace Kindler.Stubs
                     body = reader.ReadToEnd();
                 }
                 string message = null;
-                foreach (var pair in body.Split('&'))
+                // Like a real server, the body is read as form fields only when it says it is one.
+                var isForm = (request.ContentType ?? "").StartsWith("application/x-www-form-urlencoded");
+                foreach (var pair in isForm ? body.Split('&') : new string[0])
                 {
                     var parts = pair.Split(new[] { '=' }, 2);
                     if (parts.Length == 2 && parts[0] == "message")

@@ -133,6 +133,7 @@ namespace Kindler.Web.VK
 
                 // The message goes in the request body, URL-encoded, while the token and version
                 // stay in the URL built by POSTFormat.
+                request.ContentType = "application/x-www-form-urlencoded";
                 var requestParameters = Encoding.UTF8.GetBytes("&message=" + WebUtility.UrlEncode(message));
                 // ContentLength must be set before the request stream is opened.
                 request.ContentLength = requestParameters.Length;
