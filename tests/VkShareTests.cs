@@ -1,5 +1,8 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
+using System.Xml;
+using Kindler.Config;
 using Kindler.Stubs;
 using Kindler.Web;
 using Kindler.Web.VK;
@@ -25,6 +28,17 @@ namespace Kindler.Tests
 
                 Assert.Equal(new[] { "A quote & its book" }, vk.Wall);
             }
+        }
+
+        [Fact]
+        public void SavedAccountsAreReadPastAComment()
+        {
+            var config = new XmlDocument();
+            config.LoadXml("<webAccounts><vk><!-- saved --><accountData login=\"reader\" password=\"secret\" /></vk></webAccounts>");
+
+            var section = new WebAccountsConfigSection(config.DocumentElement);
+
+            Assert.Equal("secret", section.VK.Single(account => account.Key == "reader").Value);
         }
     }
 }

@@ -42,6 +42,9 @@ namespace Kindler.Config
 
         private static void InitializeSections( XmlDocument _config )
         {
+            if ( _config[ "configuration" ][ "webAccounts" ] == null )
+                _config[ "configuration" ].AppendChild( CreateXmlElement( "webAccounts" ) );
+
             foreach ( XmlNode child in _config[ "configuration" ] )
             {
                 switch ( child.Name )

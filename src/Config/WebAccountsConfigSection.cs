@@ -24,6 +24,9 @@ namespace Kindler.Config
         {
             _VK = new ObservableCollection<KeyValuePair<string, string>>();
 
+            if ( ConfigXmlNode[ "vk" ] == null )
+                ConfigXmlNode.AppendChild( ConfigHelper.CreateXmlElement( "vk" ) );
+
             foreach ( XmlNode child in ConfigXmlNode.ChildNodes )
             {
                 switch ( child.Name )
@@ -68,7 +71,7 @@ namespace Kindler.Config
                                          {
                                              foreach ( KeyValuePair<string, string> removedAccount in args.OldItems )
                                              {
-                                                 foreach ( XmlNode account in ConfigXmlNode[ "vk" ].ChildNodes )
+                                                 foreach ( XmlNode account in ConfigXmlNode[ "vk" ].ChildNodes.OfType<XmlElement>() )
                                                  {
                                                      if ( account.Attributes[ "login" ].Value == removedAccount.Key )
                                                      {
@@ -84,7 +87,7 @@ namespace Kindler.Config
 
         private void InitializeVK( XmlNode childNode )
         {
-            foreach ( XmlElement credentials in childNode )
+            foreach ( XmlElement credentials in childNode.ChildNodes.OfType<XmlElement>() )
             {
                 _VK.Add( new KeyValuePair<string, string>( credentials.GetAttribute( "login" ), credentials.GetAttribute( "password" ) ) );
             }
