@@ -43,7 +43,7 @@ namespace Kindler.UI
 			var importCommand = new ImportFromPluggedKindleCommand();
 			if(importCommand.CanExecute(null))
 			{
-				importCommand.Execute(currentDevice.ClippingsData);
+				await importCommand.ExecuteAsync(currentDevice.ClippingsData);
 
 				var succesfullImportAnimation =
 					button.FindResource("SuccessfullyImortedFromDeviceAnimation") as Storyboard;

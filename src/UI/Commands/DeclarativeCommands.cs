@@ -7,6 +7,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Input;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 
 namespace Kindler.UI.Commands
 {
@@ -82,11 +83,13 @@ namespace Kindler.UI.Commands
         public event EventHandler CanExecuteChanged;
         public bool CanExecute(object parameter) { return true; }
         /// <summary>
-        /// async void: an import failure is not returned to the caller.
+        /// async void: an import failure is not returned to the caller; ExecuteAsync returns it.
         /// </summary>
         public async void Execute(object parameter)
-        { await Archive.ImportAsync(parameter as Data.DataTransferObject); }
+        { await ExecuteAsync(parameter); }
         #endregion
+        public Task ExecuteAsync(object parameter)
+        { return Archive.ImportAsync(parameter as Data.DataTransferObject); }
     }
 
 }
