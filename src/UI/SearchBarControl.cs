@@ -59,11 +59,11 @@ namespace Kindler.UI
         private void ConfigureSearcherHandlers()
         {
             // On cancel, Reset runs on the UI thread through the dispatcher, then the pending
-            // timer is dropped so no delayed search fires later.
+            // timer is dropped there too, so no delayed search fires later.
             _searcher.Canceled += (s, args) =>
             {
                 Application.Current.Dispatcher.Invoke(() => _searcher.Reset());
-                DisposeTimer();
+                Application.Current.Dispatcher.Invoke(() => DisposeTimer());
             };
         }
         private void InitializeTimerParameters()
@@ -107,7 +107,7 @@ namespace Kindler.UI
             if (_timer.IsNull())
             {
                 // The mode is captured as state when the timer is created; a later Change keeps
-                // that first mode.
+                // that first mode, so a mode change disposes the timer.
                 _timer = new Timer(_timerCallback, SearchMode, _searchingDealy, Timeout.Infinite);
             }
             else _timer.Change(_searchingDealy, Timeout.Infinite); 
@@ -152,6 +152,7 @@ namespace Kindler.UI
         }
         private async void SearchOptionsComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            DisposeTimer();
             // A running search is cancelled before the new mode's search starts.
             if (_searcher.IsNotNull() && _searcher.IsInProgress)
                 await _searcher.WhenCurrentSearchingCanceled();
