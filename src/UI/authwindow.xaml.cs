@@ -88,6 +88,10 @@ namespace Kindler.UI
                                     }
                                 }
                             }
+                            else
+                            {
+                                MessageBox.Show("Authorization failed.", "Authorization");
+                            }
 
                             e.Handled = true;
                         }
