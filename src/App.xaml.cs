@@ -27,6 +27,7 @@ namespace Kindler
             if (eBookDevicesManager.NowListening)
             {
                 eBookDevicesManager.NowListening = false;
+                eBookDevicesManager.Singleton.Dispose();
             }
 
             // The archive is only written on a normal exit; a crash loses changes since the last

@@ -41,8 +41,8 @@ namespace Kindler.Devices
 		public static eBookDevicesManager Singleton { get { return eBookDevicesManager._singleton; } }
 		
 		/// <summary>
-		/// Setting true attaches the handlers and starts both watchers; setting false stops them
-		/// and then disposes them, so a later true would start watchers that were already disposed.
+		/// Setting true attaches the handlers and starts both watchers; setting false stops them,
+		/// and a later true starts them again. They are disposed on exit.
 		/// </summary>
 		public static Boolean NowListening
 		{
@@ -58,7 +58,6 @@ namespace Kindler.Devices
 				{
 					eBookDevicesManager._NowListening = false;
 					eBookDevicesManager._singleton.PauseDevicesIOListening();
-					eBookDevicesManager._singleton.Dispose();
 				}
 			}
 		}
@@ -215,9 +214,12 @@ namespace Kindler.Devices
 		
 		private void ResumeDevicesIOListening()
 		{
+			// Detached first, as the constructor has already attached them once.
+			this._devicePluggedEventWatcher.EventArrived -= eBookDevicesManager._singleton._DevicePluggedEventWatcher_EventArrived;
 			this._devicePluggedEventWatcher.EventArrived += eBookDevicesManager._singleton._DevicePluggedEventWatcher_EventArrived;
 			this._devicePluggedEventWatcher.Start();
 			
+			this._deviceUnpluggedEventWatcher.EventArrived -= eBookDevicesManager._singleton._DeviceUnpluggedEventWatcher_EventArrived;
 			this._deviceUnpluggedEventWatcher.EventArrived += eBookDevicesManager._singleton._DeviceUnpluggedEventWatcher_EventArrived;
 			this._deviceUnpluggedEventWatcher.Start();
 		}
@@ -242,12 +244,13 @@ namespace Kindler.Devices
 						               	// so further plug events cannot start a second load at the
 						               	// same time.
 						               	this.PauseDevicesIOListening();
+						               	Boolean thisCallLoads = false;
 						               	
 						               	try
 						               	{
 							if (this._Processing == false)
 							{
-								this._Processing = true;
+								this._Processing = thisCallLoads = true;
 								await this.TryAddDeviceToThePluggedDevicesList(deviceID, eBookDeviceType.Kindle);
 							}
 						} 
@@ -260,7 +263,7 @@ namespace Kindler.Devices
 						               		// Listening is resumed only when this call set
 						               		// _Processing; a call that skipped the load leaves
 						               		// listening paused.
-						               		if (this._Processing == true)
+						               		if (thisCallLoads == true)
 						               		{
 						               			this._Processing = false;
 						               			this.ResumeDevicesIOListening();
@@ -313,7 +316,7 @@ namespace Kindler.Devices
 			}
 		}
 		
-		private void Dispose()
+		internal void Dispose()
 		{
 			if (this._IsDisposed == false)
 			{
