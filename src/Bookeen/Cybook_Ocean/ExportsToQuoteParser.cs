@@ -50,6 +50,9 @@ namespace Kindler.Bookeen.Cybook_Ocean
                                     var id = quote.GetMD5Hashcode();
                                     var textualRepresentation = lines[2];
 
+                                    if ( collectionOfQuotes.ContainsKey( id ) )
+                                        continue;
+
                                     collectionOfQuotes.Add( id, new Quote( id, title, textualRepresentation ) );
 
                                     collections[title].References.Add( id );
