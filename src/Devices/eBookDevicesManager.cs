@@ -181,7 +181,7 @@ namespace Kindler.Devices
 		
 		/// <summary>
 		/// Adds every currently mounted Kindle volume in turn; volumes already in the list are
-		/// skipped by TryAddDeviceToThePluggedDevicesList.
+		/// skipped by TryAddDeviceToThePluggedDevicesList, and so are volumes with no clippings file.
 		/// </summary>
 		public async Task RefreshPluggedDevicesList()
 		{
@@ -192,10 +192,17 @@ namespace Kindler.Devices
 			foreach (ManagementObject pluggedDevice in pluggedDevicesCollection)
 			{
 				String currentDeviceID = pluggedDevice["DeviceID"] as String;
-				await this.TryAddDeviceToThePluggedDevicesList(
-					deviceID: currentDeviceID,
-					deviceType: eBookDeviceType.Kindle
-				);
+				try
+				{
+					await this.TryAddDeviceToThePluggedDevicesList(
+						deviceID: currentDeviceID,
+						deviceType: eBookDeviceType.Kindle
+					);
+				}
+				catch (FileNotFoundException)
+				{
+					// A reader with no clippings file yet has nothing to import.
+				}
 			}
 		}
 		

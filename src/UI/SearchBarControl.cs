@@ -172,6 +172,10 @@ namespace Kindler.UI
         {
             // The cast throws if the state is not a SearchOptionsEnum.
             SearchOptionsEnum searchModeAsEnum = (SearchOptionsEnum)searchMode;
+            // A query that is not a valid pattern, such as "C++", is not searched: the predicates'
+            // Regex.IsMatch would throw on it.
+            try { new Regex(CurrentSearchQuery); }
+            catch (ArgumentException) { return; }
 
             if (searchModeAsEnum == SearchOptionsEnum.whatever)
             {
