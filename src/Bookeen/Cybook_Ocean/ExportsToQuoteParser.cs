@@ -38,7 +38,8 @@ namespace Kindler.Bookeen.Cybook_Ocean
 
                                 var quotes = SplitPackageIntoQuotes( quotesData );
                                     
-                                collections.Add( title, new QuotesCollection( title, new ObservableCollection<string>() ) );
+                                if ( !collections.ContainsKey( title ) )
+                                    collections.Add( title, new QuotesCollection( title, new ObservableCollection<string>() ) );
                                                
                                 foreach ( var quote in quotes )
                                 {
