@@ -11,7 +11,6 @@ using System.Threading.Tasks;
 
 namespace Kindler.UI.Commands
 {
-    // 1.
     public class CopyQuoteContentCommand : ICommand
     {
         #region ICommand Members
@@ -25,7 +24,6 @@ namespace Kindler.UI.Commands
         #endregion
     }
 
-    // 2
     public class DeleteAccountDataFromConfiguration : ICommand
     {
         #region ICommand Members
@@ -76,7 +74,6 @@ namespace Kindler.UI.Commands
         #endregion
     }
 
-    // 3
     public class ImportFromPluggedKindleCommand : ICommand
     {
         #region ICommand Members
