@@ -40,12 +40,12 @@ namespace Kindler.Config
 
         #region Private Methods
 
-        private static void InitializeSections( XmlDocument _config )
+        private static void InitializeSections( XmlDocument config )
         {
-            if ( _config[ "configuration" ][ "webAccounts" ] == null )
-                _config[ "configuration" ].AppendChild( CreateXmlElement( "webAccounts" ) );
+            if ( config[ "configuration" ][ "webAccounts" ] == null )
+                config[ "configuration" ].AppendChild( CreateXmlElement( "webAccounts" ) );
 
-            foreach ( XmlNode child in _config[ "configuration" ] )
+            foreach ( XmlNode child in config[ "configuration" ] )
             {
                 switch ( child.Name )
                 {

@@ -37,8 +37,8 @@ namespace Kindler.UI
             {
                 // When not signed in, a modal sign-in window opens first; the post is sent only if
                 // sign-in succeeded, and the dialog result is not used.
-                AuthWindow w = new AuthWindow(AuthWindow.TargetWebService.vk, _vkAPI);
-                bool? dialogResult = w.ShowDialog();
+                AuthWindow authWindow = new AuthWindow(AuthWindow.TargetWebService.vk, _vkAPI);
+                authWindow.ShowDialog();
 
                 if (_vkAPI.IsAuthorized)
                 {

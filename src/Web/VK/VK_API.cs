@@ -187,11 +187,11 @@ namespace Kindler.Web.VK
                 // The token and user id are taken by position after splitting on quote characters,
                 // so this depends on the exact field order and quoting of the reply; a different
                 // layout gives wrong values or an index exception.
-                var resultTmp = vkResponse.Split('"');
-                _accessToken = resultTmp[3];
+                var responseParts = vkResponse.Split('"');
+                _accessToken = responseParts[3];
                 // Strips the first and last character of the raw value that sits between quoted
                 // fields.
-                _userID = resultTmp[8].Substring(1, resultTmp[8].Length - 2);
+                _userID = responseParts[8].Substring(1, responseParts[8].Length - 2);
                 return true;
             }
         }
