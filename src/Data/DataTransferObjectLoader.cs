@@ -39,9 +39,8 @@ namespace Kindler.Data
 			
 			iImportingDataParser dataParser = ImportingDataParserFactory.GetParser(this._ImoportingDataRecognizer.Recognize(dataText));
 			
-			DataTransferObject importedDataTransferObject = await dataParser.WhenParsed(dataText)
-			                                                                .ConfigureAwait(false);
-			return importedDataTransferObject;
+			return await dataParser.WhenParsed(dataText)
+			                       .ConfigureAwait(false);
 		}
 	}
 }

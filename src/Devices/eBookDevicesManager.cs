@@ -290,15 +290,13 @@ namespace Kindler.Devices
 			
 			Contract.Requires(deviceID.IsNotNull());
 			
-			if (this.PluggedDevices.FirstOrDefault(eBookDevice => eBookDevice.ID == deviceID)
+			if (this.PluggedDevices.FirstOrDefault(pluggedDevice => pluggedDevice.ID == deviceID)
 			    .IsNull() == true)
 			{
-				ObservableCollection<eBookDevice> _pluggedDevices = this.PluggedDevices;
-				
 				// This can throw FileNotFoundException when the volume has no clippings file, and
 				// then nothing is added.
 				eBookDevice newPluggedDevice = await eBookDevice.CreateAsync(deviceID, deviceType);
-				_pluggedDevices.Add(newPluggedDevice);
+				this.PluggedDevices.Add(newPluggedDevice);
 			}
 		}
 		

@@ -245,8 +245,7 @@ namespace Kindler.UI
 
             QuotesCollection target = targetObject as QuotesCollection;
 
-            bool result = Regex.IsMatch(target.Title, CurrentSearchQuery, _RegexOptions);
-            return result;
+            return Regex.IsMatch(target.Title, CurrentSearchQuery, _RegexOptions);
         }
         private bool QuotesPredicate(object targetObject)
         {
@@ -257,8 +256,7 @@ namespace Kindler.UI
 
             Quote target = targetObject as Quote;
 
-            bool result = Regex.IsMatch(target.Content, CurrentSearchQuery, _RegexOptions);
-            return result;
+            return Regex.IsMatch(target.Content, CurrentSearchQuery, _RegexOptions);
         }
         #endregion
         #endregion methods

@@ -61,8 +61,6 @@ namespace Kindler.UI
 
         private async void OK_Button_Click(object sender, RoutedEventArgs e)
         {
-            var button = sender as Button;
-
             var login = LoginInput.Text;
             var password = PassowrdInput.Password;
                         

@@ -60,9 +60,7 @@ namespace Kindler.Bookeen.Cybook_Ocean
                                 }                                    
                             }
 
-                            var quotesObservableCollection = new ObservableCollection<QuotesCollection>( collections.Values );
-
-                            return new DataTransferObject( collectionOfQuotes, quotesObservableCollection );
+                            return new DataTransferObject( collectionOfQuotes, new ObservableCollection<QuotesCollection>( collections.Values ) );
                         } ).ConfigureAwait( false );
         }
 
