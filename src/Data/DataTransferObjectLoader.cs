@@ -13,17 +13,17 @@ namespace Kindler.Data
 		protected void _ObjectInvariants()
 		{
 			Contract.Invariant(this._AsyncTextReader.IsNotNull());
-			Contract.Invariant(this._ImoportingDataRecognizer.IsNotNull());
+			Contract.Invariant(this._ImportingDataRecognizer.IsNotNull());
 		}
 		
 		
 		private readonly iAsyncTextReader _AsyncTextReader;
-		private readonly iImportingDataRecognizer _ImoportingDataRecognizer;
+		private readonly iImportingDataRecognizer _ImportingDataRecognizer;
 		
 		public DataTransferObjectLoader()
 		{
 			this._AsyncTextReader = new AsyncTextReader();
-			this._ImoportingDataRecognizer = new ImportingDataRecognizer();
+			this._ImportingDataRecognizer = new ImportingDataRecognizer();
 		}
 		
 		/// <summary>
@@ -37,7 +37,7 @@ namespace Kindler.Data
 			String dataText = await this._AsyncTextReader.WhenReaded(pathToDataSource, encoding)
 			                                                  .ConfigureAwait(false);
 			
-			iImportingDataParser dataParser = ImportingDataParserFactory.GetParser(this._ImoportingDataRecognizer.Recognize(dataText));
+			iImportingDataParser dataParser = ImportingDataParserFactory.GetParser(this._ImportingDataRecognizer.Recognize(dataText));
 			
 			return await dataParser.WhenParsed(dataText)
 			                       .ConfigureAwait(false);

@@ -74,7 +74,7 @@ namespace Kindler.Devices
 			}
 		}
 		
-		#region mebmers
+		#region members
 
 		public String ID { get { return this._ID; } }
 		

@@ -36,7 +36,7 @@ namespace Kindler.Devices
 		
 		#endregion
 		
-		#region properies
+		#region properties
 		
 		public static eBookDevicesManager Singleton { get { return eBookDevicesManager._singleton; } }
 		

@@ -28,7 +28,7 @@ namespace Kindler.UI
 			// The control handles its own tunnelling events, so the storyboards run whenever
 			// IsMinimized changes, even with no outside listener.
 			this.Minimized += new RoutedEventHandler(this.KindlerLabel_Minimized);
-			this.Maximazed += new RoutedEventHandler(this.KindlerLabel_Maximazed);
+			this.Maximized += new RoutedEventHandler(this.KindlerLabel_Maximized);
 		}
 
 
@@ -57,11 +57,11 @@ namespace Kindler.UI
 			var label = d as KindlerLabel;
 
 			// Any change of IsMinimized raises exactly one of the two events: true raises
-			// Minimized, false raises Maximazed.
+			// Minimized, false raises Maximized.
 			if (isMinimized)
 			{ label?.OnMinimized(); }
 			else
-			{ label?.OnMaximazed(); }
+			{ label?.OnMaximized(); }
 		}
 
 
@@ -70,14 +70,14 @@ namespace Kindler.UI
 		/// "minimize" the <see cref="UserControl"/> when activated. 
 		/// By default, no Storyboard is specified for the animation.
 		/// </summary>
-		public Storyboard MinimazingAnimation
+		public Storyboard MinimizingAnimation
 		{
-			get { return (Storyboard)(this.GetValue(MinimazingAnimationProperty)); }
-			set { this.SetValue(MinimazingAnimationProperty, value); }
+			get { return (Storyboard)(this.GetValue(MinimizingAnimationProperty)); }
+			set { this.SetValue(MinimizingAnimationProperty, value); }
 		}
-		// Using a DependencyProperty as the backing store for MinimazingAnimation.  This enables animation, styling, binding, etc...
-		public static readonly DependencyProperty MinimazingAnimationProperty =
-			DependencyProperty.Register("MinimazingAnimation", typeof(Storyboard), typeof(KindlerLabel), new PropertyMetadata(null));
+		// Using a DependencyProperty as the backing store for MinimizingAnimation.  This enables animation, styling, binding, etc...
+		public static readonly DependencyProperty MinimizingAnimationProperty =
+			DependencyProperty.Register("MinimizingAnimation", typeof(Storyboard), typeof(KindlerLabel), new PropertyMetadata(null));
 
 		/// <summary>
 		/// Identifies the <see cref="Minimized"/> routed event.
@@ -112,10 +112,10 @@ namespace Kindler.UI
 		private async void KindlerLabel_Minimized(object sender, RoutedEventArgs e)
 		{
 			// With no storyboard set, the event is only marked handled and nothing animates.
-			if (this.MinimazingAnimation.IsNotNull())
+			if (this.MinimizingAnimation.IsNotNull())
 			{
 				// ConfigureAwait(false) means the code after the await may run off the UI thread.
-				await this.MinimazingAnimation.BeginAsync().ConfigureAwait(false);
+				await this.MinimizingAnimation.BeginAsync().ConfigureAwait(false);
 			}
 			e.Handled = true;
 		}
@@ -126,48 +126,48 @@ namespace Kindler.UI
 		/// "maximize" the <see cref="UserControl"/> when activated. 
 		/// By default, no Storyboard is specified for the animation.
 		/// </summary>
-		public Storyboard MaximazingAnimation
+		public Storyboard MaximizingAnimation
 		{
-			get { return (Storyboard)(this.GetValue(MaximazingAnimationProperty)); }
-			set { this.SetValue(MaximazingAnimationProperty, value); }
+			get { return (Storyboard)(this.GetValue(MaximizingAnimationProperty)); }
+			set { this.SetValue(MaximizingAnimationProperty, value); }
 		}
-		// Using a DependencyProperty as the backing store for MaximazingAnimation.  This enables animation, styling, binding, etc...
-		public static readonly DependencyProperty MaximazingAnimationProperty =
-			DependencyProperty.Register("MaximazingAnimation", typeof(Storyboard), typeof(KindlerLabel), new PropertyMetadata(null));
+		// Using a DependencyProperty as the backing store for MaximizingAnimation.  This enables animation, styling, binding, etc...
+		public static readonly DependencyProperty MaximizingAnimationProperty =
+			DependencyProperty.Register("MaximizingAnimation", typeof(Storyboard), typeof(KindlerLabel), new PropertyMetadata(null));
 
 		/// <summary>
-		/// Identifies the <see cref="Maximazed"/> routed event.
+		/// Identifies the <see cref="Maximized"/> routed event.
 		/// </summary>
-		public static readonly RoutedEvent MaximazedEvent =
+		public static readonly RoutedEvent MaximizedEvent =
 			EventManager.RegisterRoutedEvent(
-				"Maximazed", RoutingStrategy.Tunnel, typeof(RoutedEventHandler), typeof(KindlerLabel));
+				"Maximized", RoutingStrategy.Tunnel, typeof(RoutedEventHandler), typeof(KindlerLabel));
 
 		/// <summary>
 		/// Occurs when the label is maximized.
 		/// </summary>
-		public event RoutedEventHandler Maximazed
+		public event RoutedEventHandler Maximized
 		{
-			add { this.AddHandler(MaximazedEvent, value); }
-			remove { this.RemoveHandler(MaximazedEvent, value); }
+			add { this.AddHandler(MaximizedEvent, value); }
+			remove { this.RemoveHandler(MaximizedEvent, value); }
 		}
 
 		/// <summary>
-		/// Raises the <see cref="Maximazed"/> event.
+		/// Raises the <see cref="Maximized"/> event.
 		/// </summary>
-		private void RaiseMaximazedEvent()
+		private void RaiseMaximizedEvent()
 		{
-			this.RaiseEvent(new RoutedEventArgs(MaximazedEvent));
+			this.RaiseEvent(new RoutedEventArgs(MaximizedEvent));
 		}
 
-		protected void OnMaximazed() => this.RaiseMaximazedEvent();
+		protected void OnMaximized() => this.RaiseMaximizedEvent();
 		/// <summary>
 		/// Mirrors KindlerLabel_Minimized, so the same timing of e.Handled applies here.
 		/// </summary>
-		private async void KindlerLabel_Maximazed(object sender, RoutedEventArgs e)
+		private async void KindlerLabel_Maximized(object sender, RoutedEventArgs e)
 		{
-			if (this.MaximazingAnimation.IsNotNull())
+			if (this.MaximizingAnimation.IsNotNull())
 			{
-				await this.MaximazingAnimation.BeginAsync().ConfigureAwait(false);
+				await this.MaximizingAnimation.BeginAsync().ConfigureAwait(false);
 			}
 			e.Handled = true;
 		}

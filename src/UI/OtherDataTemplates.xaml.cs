@@ -28,7 +28,7 @@ namespace Kindler.UI
         {
 			// The list is taken before the import so the imported device can be removed from it
 			// afterwards.
-			System.Collections.Generic.IList<eBookDevice> currentlyPuggedDevices =
+			System.Collections.Generic.IList<eBookDevice> currentlyPluggedDevices =
 				eBookDevicesManager.Singleton.PluggedDevices;
 			var button = sender as Button;
 			var currentDevice = button?.Tag as eBookDevice;
@@ -45,15 +45,15 @@ namespace Kindler.UI
 			{
 				await importCommand.ExecuteAsync(currentDevice.ClippingsData);
 
-				var succesfullImportAnimation =
-					button.FindResource("SuccessfullyImortedFromDeviceAnimation") as Storyboard;
+				var successfulImportAnimation =
+					button.FindResource("SuccessfullyImportedFromDeviceAnimation") as Storyboard;
 				// The device is removed from the list only after the success animation has
 				// finished.
-				await succesfullImportAnimation?.BeginAsync();
+				await successfulImportAnimation?.BeginAsync();
 
 				// Removing the device from the list of "pluggedDevices"
-				currentlyPuggedDevices.Remove(
-					currentlyPuggedDevices.
+				currentlyPluggedDevices.Remove(
+					currentlyPluggedDevices.
 					First(pluggedDevice => pluggedDevice.ID == currentDevice.ID));
 			}
         }

@@ -28,7 +28,7 @@ namespace Kindler.UI
         /// Delay in milliseconds before a typed query is searched; the invariant keeps it at 1000
         /// or more.
         /// </summary>
-        private int _searchingDealy; private Timer _timer;
+        private int _searchingDelay; private Timer _timer;
 
         private readonly DataTransferObject _archiveDataReference;
         private readonly RegexOptions _RegexOptions;
@@ -52,7 +52,7 @@ namespace Kindler.UI
             // Checked by Code Contracts after each public method; the timer callback and the
             // searcher must stay non-null.
             Contract.Invariant(_timerCallback.IsNotNull());
-            Contract.Invariant(_searchingDealy >= 1000);
+            Contract.Invariant(_searchingDelay >= 1000);
             Contract.Invariant(_searcher.IsNotNull());
         }
         #region methods
@@ -70,7 +70,7 @@ namespace Kindler.UI
         {
             // The callback runs on a thread-pool thread, not the UI thread.
             _timerCallback = new TimerCallback(InvokeAppropriateSearchingOperation);
-            _searchingDealy = 1000;
+            _searchingDelay = 1000;
         }
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
@@ -108,9 +108,9 @@ namespace Kindler.UI
             {
                 // The mode is captured as state when the timer is created; a later Change keeps
                 // that first mode, so a mode change disposes the timer.
-                _timer = new Timer(_timerCallback, SearchMode, _searchingDealy, Timeout.Infinite);
+                _timer = new Timer(_timerCallback, SearchMode, _searchingDelay, Timeout.Infinite);
             }
-            else _timer.Change(_searchingDealy, Timeout.Infinite); 
+            else _timer.Change(_searchingDelay, Timeout.Infinite); 
         }
         /// <summary>
         /// Return skips the delay: due time 0 fires the callback at once.

@@ -62,7 +62,7 @@ namespace Kindler.UI
         private async void OK_Button_Click(object sender, RoutedEventArgs e)
         {
             var login = LoginInput.Text;
-            var password = PassowrdInput.Password;
+            var password = PasswordInput.Password;
                         
             if (ValidateUserInput(login, password))
             {
@@ -136,7 +136,7 @@ namespace Kindler.UI
             var webAccount = (KeyValuePair<string, string>)(sender as Button).Tag;
 
             LoginInput.Text = webAccount.Key;
-            PassowrdInput.Password = webAccount.Value;
+            PasswordInput.Password = webAccount.Value;
 
             e.Handled = true;
         }
